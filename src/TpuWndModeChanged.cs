@@ -235,7 +235,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
                 switch (sender.ID)
                 {
                     case "OK":
-                        _dlgResult = Buttons.OK;
+                        _dlgResult = Buttons.Ok;
                         // The result is stored before the window finishes so that Closed listeners
                         // reading DlgResult see OK.
                         TpuFinishWindow();
