@@ -6,16 +6,15 @@ public class OperatingStateTests : PendantTests
 	public void TheStatesShowTheirIcons()
 	{
 		Start();
-		string[,] icons =
-		{
-			{ "Emergency", "EmyStop24" }, { "ActiveEmergency", "ChainBroken24" }, { "Estop", "EmyStopNotAck24" },
-			{ "SGresetReq", "StopGray24" }, { "SafetyGuard", "StopGreen24" }, { "Auto", "Init24" },
-			{ "Init", "Forbidden24" }, { "Unknown", "Unknown24" }
-		};
-		for (int i = 0; i < icons.GetLength(0); i++)
-		{
-			Run("state " + icons[i, 0]);
-			Assert.Equal(Icon(icons[i, 1]), Shown("TpuCtrlOperatingState"));
-		}
+		AssertShows("TpuCtrlOperatingState", "state Emergency", "EmyStop24", "state ActiveEmergency", "ChainBroken24",
+			"state Estop", "EmyStopNotAck24", "state SGresetReq", "StopGray24", "state SafetyGuard", "StopGreen24",
+			"state Auto", "Init24", "state Init", "Forbidden24", "state Unknown", "Unknown24");
+	}
+
+	[Fact]
+	public void AStateNotListedKeepsTheLastIcon()
+	{
+		Start();
+		AssertShows("TpuCtrlOperatingState", "state Emergency", "EmyStop24", "state MotorsOn", "EmyStop24");
 	}
 }
