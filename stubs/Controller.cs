@@ -99,7 +99,7 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5
 
 	public class Controller
 	{
-		public const uint ReturnCodeOk = 294912;
+		private const uint ReturnCodeOk = 294912;
 		public const uint ReturnCodeRefused = 0xC0048000;
 
 		private AutoConditionRequest[] m_Requests = new AutoConditionRequest[0];
