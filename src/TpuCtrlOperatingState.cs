@@ -92,10 +92,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
                             base.Image = m_ImageList.Images[7];
                             break;
                         case ControllerState.Auto:
-                            base.Image = m_ImageList.Images[1];
+                            base.Image = m_ImageList.Images[2];
                             break;
                         case ControllerState.Init:
-                            base.Image = m_ImageList.Images[2];
+                            base.Image = m_ImageList.Images[1];
                             break;
                         case ControllerState.Unknown:
                             base.Image = m_ImageList.Images[0];

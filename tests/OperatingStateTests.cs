@@ -8,7 +8,7 @@ public class OperatingStateTests : PendantTests
 		Start();
 		AssertShows("TpuCtrlOperatingState", "state Emergency", "EmyStop24", "state ActiveEmergency", "ChainBroken24",
 			"state Estop", "EmyStopNotAck24", "state SGresetReq", "StopGray24", "state SafetyGuard", "StopGreen24",
-			"state Auto", "Init24", "state Init", "Forbidden24", "state Unknown", "Unknown24");
+			"state Auto", "Forbidden24", "state Init", "Init24", "state Unknown", "Unknown24");
 	}
 
 	[Fact]
