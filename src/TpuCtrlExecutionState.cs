@@ -56,15 +56,18 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 			m_Controller = TpuWindowBaseRobot.GetController();
 
             // find motion task, we are currently only supporting one motion task
-			foreach(Task task in m_Controller.Rapid.Tasks)
+			if(m_Controller != null && m_Controller.Rapid != null && m_Controller.Rapid.Tasks != null)
 			{
-				if(task.Motion == true)
+				foreach(Task task in m_Controller.Rapid.Tasks)
 				{
-					task.ExecutionStateChanged += new Handler<Task,ExecutionState>(task_ExecutionStateChanged);
-					// Called once directly so the icon shows the current state before the first
-					// change event arrives.
-					task_ExecutionStateChanged(task, task.ExecutionState);
-					break;
+					if(task.Motion == true)
+					{
+						task.ExecutionStateChanged += new Handler<Task,ExecutionState>(task_ExecutionStateChanged);
+						// Called once directly so the icon shows the current state before the first
+						// change event arrives.
+						task_ExecutionStateChanged(task, task.ExecutionState);
+						break;
+					}
 				}
 			}
 		}

@@ -37,11 +37,11 @@ namespace DRAVEVIO.Robotics.Paint.TPU
 		private TpuWindowBase m_Window;
 
 		/// <summary>
-		/// Binds the pendant to a controller of its own.
+		/// Binds the pendant to a controller of its own, or to none while it isn't connected.
 		/// </summary>
-		public Pendant()
+		public Pendant(bool connected = true)
 		{
-			TpuWindowBaseRobot.s_Controller = new Paint.Controller.IRC5.Controller();
+			TpuWindowBaseRobot.s_Controller = connected ? new Paint.Controller.IRC5.Controller() : null;
 			Text = "Teach pendant";
 			ClientSize = new Size(400, 300);
 			Controls.Add(m_Screen);

@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.Rapid;
+using DRAVEVIO.Robotics.Paint.TPU;
+using DRAVEVIO.Robotics.Paint.TPU.Controls;
+using DRAVEVIO.Robotics.Paint.TPU.Indicators;
 using Xunit;
 
 public class ControllerStatusTests : PendantTests
@@ -50,5 +54,17 @@ public class ExecutionStateTests : PendantTests
 		Run();
 		Assert.Equal(Icon("StopGreen24"), Shown("TpuCtrlExecutionState"));
 		Assert.Equal(Icon("StopGreen24"), Shown("TpuCtrlControllerStatus"));
+	}
+
+	[Fact]
+	public void WithoutAControllerItStartsWithNoIcon()
+	{
+		using (Pendant pendant = new Pendant(false))
+		{
+			pendant.Show();
+			ITpuPlugIn plugIn = (ITpuPlugIn)Activator.CreateInstance(typeof(TpuCtrlControllerMode).Assembly.GetType("DRAVEVIO.Robotics.Paint.TPU.Indicators.TpuCtrlExecutionState"), true);
+			plugIn.Initialize(pendant);
+			Assert.Null(((TpuPictureBox)plugIn).Image);
+		}
 	}
 }
