@@ -22,6 +22,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 		ITpuApplication m_iTpuApplication;
 		private Controller m_Controller;
 		private Task m_Task;
+		private ControllerState m_ShownState;
 		/// <summary>
 		/// Stays null until BuildImageList; that method returns early if the list already exists,
 		/// so it is built only once.
@@ -157,11 +158,12 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				}
 				this.Invalidate();
 				// Entering AutoForbidden also shows a popup on the active screen, if there is one.
-				if(controllerState == ControllerState.AutoForbidden &&
+				if(controllerState == ControllerState.AutoForbidden && m_ShownState != ControllerState.AutoForbidden &&
 					(object)m_iTpuApplication.ActiveScreen != null)
 				{
 					((Controls.Internal.TpuGuiBase)m_iTpuApplication.ActiveScreen).TpuShowPopup(new TpuPopupMessage(m_iTpuApplication.LoadResources(this).GetString("ContollerGoneToSysFail"), Buttons.Ok|Buttons.Yes|Buttons.No));
 				}
+				m_ShownState = controllerState;
 			}
 			catch (Exception exc)
 			{
