@@ -357,6 +357,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
                 {
                     components.Dispose();
                 }
+                if (_imageList32x32 != null) _imageList32x32.Dispose();
+                if (_imageList24x24 != null) _imageList24x24.Dispose();
             }
             base.Dispose(disposing);
         }
