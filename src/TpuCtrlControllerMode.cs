@@ -81,7 +81,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				// Created not dismissable so the user has to answer it; Closed is wired once here
 				// and reused for every mode change.
 				_tpuWndModeChanged.SetDismissable(false);
-				_tpuWndModeChanged.Closed += new EventHandler(m_TpuWndModeChanged_Closed);
+				_tpuWndModeChanged.Closed += new EventHandler(_tpuWndModeChanged_Closed);
 			}
 			catch (Exception exc)
 			{
@@ -102,7 +102,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 
 			if(_controller == null)
 			{
-				throw new Exception(this.GetType().ToString() + "::ITpuPlugIn.Initialize(...):m_Controller == null");
+				throw new Exception(this.GetType().ToString() + "::ITpuPlugIn.Initialize(...):_controller == null");
 			}
 
 			_resources = iTpuApplication.LoadResources(this);
@@ -123,7 +123,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				// The handler is attached after Scan returns, so a drop reported during that first
 				// scan is not seen here.
 				_scanner.Scan();
-				_scanner.DroppedController += new Handler<ControllerInfo>(m_Scanner_DroppedController);
+				_scanner.DroppedController += new Handler<ControllerInfo>(_scanner_DroppedController);
 			}
 			catch (Exception exc)
 			{
@@ -160,14 +160,14 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 		/// Only a drop of the controller this pendant is bound to resets the hardware; drops of
 		/// other controllers are just logged.
 		/// </summary>
-		private void m_Scanner_DroppedController(ControllerInfo sender)
+		private void _scanner_DroppedController(ControllerInfo sender)
 		{
 			try
 			{
-				Log.Msg(Log.Severity.Debug, this.GetType().ToString() + "::m_Scanner_DroppedController: " + sender.RawValue);
+				Log.Msg(Log.Severity.Debug, this.GetType().ToString() + "::_scanner_DroppedController: " + sender.RawValue);
 				if(sender.GUID.Equals(_controller.GUID))
 				{
-					Log.Msg(Log.Severity.Debug, this.GetType().ToString() + "::m_Scanner_DroppedController: sender.GUID=" + sender.GUID + "_controller.GUID=" + _controller.GUID);
+					Log.Msg(Log.Severity.Debug, this.GetType().ToString() + "::_scanner_DroppedController: sender.GUID=" + sender.GUID + "_controller.GUID=" + _controller.GUID);
 					try
 					{
 						(this.m_iTpuApplication.Hardware as Hardware.Hardware).Reset();
@@ -318,13 +318,13 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				Log.Exception(exc);
 			}
 		}
-		private void m_TpuWndModeChanged_Closed(object sender, EventArgs e)
+		private void _tpuWndModeChanged_Closed(object sender, EventArgs e)
 		{
 			try
 			{
 				if(this.InvokeRequired)
 				{
-					EventHandler deleg = new EventHandler(m_TpuWndModeChanged_Closed);
+					EventHandler deleg = new EventHandler(_tpuWndModeChanged_Closed);
 					this.BeginInvoke(deleg, new object[]{sender, e});
 					return;
 				}
@@ -391,7 +391,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 			{
 				if(this._imageList == null)
 				{
-					throw new Exception("m_ImageList == null");
+					throw new Exception("_imageList == null");
 				}
 				if((int)imageIndex >= 0 && (int)imageIndex < this._imageList.Images.Count)
 				{
