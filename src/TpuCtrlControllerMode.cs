@@ -211,8 +211,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 					Thread thread = new Thread(new ThreadStart(this.RestartTPU));
 					thread.Start();
 
-					Bitmap img = null;
-					img = new Bitmap(ResourceFolder + "Error24.gif");
+					Bitmap img = new Bitmap(ResourceFolder + "Error24.gif");
 					if(img != null)
 						((Controls.Internal.TpuGuiBase)m_iTpuApplication.ActiveScreen).TpuShowPopup(new TpuPopupMessage(GetString("CommunicationLostRestarting"), Buttons.None, Buttons.None));
 					else
@@ -298,7 +297,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				}
 				// ActiveModeChange is a flag bit, so a mode can carry it on top of its base value;
 				// the plain-mode cases above only match when the bit is clear.
-				if(((int)value1 & (int)ControllerMode.ActiveModeChange) != 0)
+				if((value1 & ControllerMode.ActiveModeChange) != 0)
 				{
 					// Any open confirmation window is closed before it is refilled, and closing it
 					// also clears a prompt that is no longer pending.

@@ -159,7 +159,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Indicators
 				this.Invalidate();
 				// Entering AutoForbidden also shows a popup on the active screen, if there is one.
 				if(controllerState == ControllerState.AutoForbidden && m_ShownState != ControllerState.AutoForbidden &&
-					(object)m_iTpuApplication.ActiveScreen != null)
+					m_iTpuApplication.ActiveScreen != null)
 				{
 					((Controls.Internal.TpuGuiBase)m_iTpuApplication.ActiveScreen).TpuShowPopup(new TpuPopupMessage(m_iTpuApplication.LoadResources(this).GetString("ContollerGoneToSysFail"), Buttons.Ok|Buttons.Yes|Buttons.No));
 				}
